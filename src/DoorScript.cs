@@ -1,5 +1,11 @@
 public partial class DoorScript : UnityEngine.MonoBehaviour
 {
+    public bool shouldopen;
+    public bool dooropen;
+    bool observed;
+    public UnityEngine.Material canseeit;
+    public UnityEngine.Material dontseeit;
+
     // Use this for initialization
     void Start()
     {

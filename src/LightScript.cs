@@ -1,5 +1,8 @@
 public partial class LightScript : UnityEngine.MonoBehaviour
 {
+    PlayerScript play;
+    RoomScript room;
+    public UnityEngine.Material bulb;
     
 
     // Use this for initialization

@@ -1,5 +1,19 @@
 public partial class PlayerScript : UnityEngine.MonoBehaviour
 {
+    RoomScript[] rooms;
+    int stepcd;
+    int startup;
+    int credits;
+    bool startdir;
+    public bool firstgen;
+    public bool gameover;
+    public float horror;
+    public UnityEngine.AudioClip step;
+    public UnityEngine.AudioSource music;
+    public NoiseEffect effect1;
+    public Fisheye effect2;
+    public SpectreScript spectre;
+
     public PlayerScript()
     {
         // Holds up to 64 rooms; Start fills it from objects tagged "Room", so more than 64 throws

@@ -1,5 +1,17 @@
 public partial class RoomScript : UnityEngine.MonoBehaviour
 {
+    public int roomx;
+    public int roomz;
+    public DoorScript door1;
+    public DoorScript door2;
+    public DoorScript door3;
+    public DoorScript door4;
+    public PlayerScript play;
+    public bool heshere;
+    public bool mapped;
+    public bool final;
+    float lockedin;
+
     // Use this for initialization
     void Start ()
     {

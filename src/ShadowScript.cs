@@ -1,5 +1,18 @@
 public partial class ShadowScript : UnityEngine.MonoBehaviour
 {
+    public PlayerScript play;
+    bool clockwise;
+    bool cansee;
+    bool justsaw;
+    float cooldown;
+    int breath;
+    public UnityEngine.Material vis;
+    public UnityEngine.Material invis;
+    public UnityEngine.AudioClip b1;
+    public UnityEngine.AudioClip b2;
+    public UnityEngine.AudioClip b3;
+    public UnityEngine.AudioClip b4;
+
     public ShadowScript()
     {
         clockwise = true;

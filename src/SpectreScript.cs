@@ -1,5 +1,14 @@
 public partial class SpectreScript : UnityEngine.MonoBehaviour
 {
+    public PlayerScript play;
+    public bool canibeseen;
+    public bool inplay;
+    bool readytogo;
+    public bool viewed;
+    float endgame;
+    public UnityEngine.Material seeme;
+    public UnityEngine.AudioSource scare;
+
     // Use this for initialization
     void Start()
     {
