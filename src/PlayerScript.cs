@@ -190,11 +190,11 @@ public partial class PlayerScript : UnityEngine.MonoBehaviour
                                 }
                                 else
                                 {
-                                    // Unlike the left case, final is not moved here, so it stays
-                                    // on whichever room last set it.
                                     newRoom.door2.shouldopen = true;
                                     toRoom.door4.shouldopen = true;
                                     toRoom.mapped = true;
+                                    newRoom.final = false;
+                                    toRoom.final = true;
                                     newRoom = toRoom;
                                     hasleft = false;
                                     hasforward = false;
@@ -232,6 +232,8 @@ public partial class PlayerScript : UnityEngine.MonoBehaviour
                                     newRoom.door3.shouldopen = true;
                                     toRoom.door1.shouldopen = true;
                                     toRoom.mapped = true;
+                                    newRoom.final = false;
+                                    toRoom.final = true;
                                     newRoom = toRoom;
                                     hasleft = true;
                                     hasforward = false;
@@ -269,6 +271,8 @@ public partial class PlayerScript : UnityEngine.MonoBehaviour
                                     newRoom.door4.shouldopen = true;
                                     toRoom.door2.shouldopen = true;
                                     toRoom.mapped = true;
+                                    newRoom.final = false;
+                                    toRoom.final = true;
                                     newRoom = toRoom;
                                     hasleft = false;
                                     hasforward = true;
