@@ -29,6 +29,8 @@ public class Scene
 
         Material canseeit = new Material { name = "canseeit" };
         Material dontseeit = new Material { name = "dontseeit" };
+        string[] doors = { "Door XNeg", "Door ZPos", "Door XPos", "Door ZNeg" };
+        Vector3[] offsets = { new Vector3(-7.5f, 0, 0), new Vector3(0, 0, 7.5f), new Vector3(7.5f, 0, 0), new Vector3(0, 0, -7.5f) };
         for (int i = 0; i < 64; i++)
         {
             GameObject room = new GameObject("Room");
@@ -36,8 +38,6 @@ public class Scene
             room.transform.position = new Vector3(i / 8 * 15 - 60, 0, i % 8 * 15 - 60);
             scene.rooms[i] = room.AddComponent<RoomScript>();
             scene.rooms[i].play = scene.player;
-            string[] doors = { "Door XNeg", "Door ZPos", "Door XPos", "Door ZNeg" };
-            Vector3[] offsets = { new Vector3(-7.5f, 0, 0), new Vector3(0, 0, 7.5f), new Vector3(7.5f, 0, 0), new Vector3(0, 0, -7.5f) };
             for (int d = 0; d < 4; d++)
             {
                 GameObject door = Child(room.transform, doors[d], offsets[d]).gameObject;

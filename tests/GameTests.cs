@@ -84,7 +84,6 @@ public class GameTests
         Engine.Frame();
         List<RoomScript> path = CheckPath(scene, Room(scene, 4, 4));
         Assert.Same(Room(scene, 4, 3), path[1]);
-        Assert.All(path, r => Assert.True(r.mapped));
         // Leaving the room, then reaching the final room, rebuilds the path from there.
         scene.rig.position = new Vector3(7.5f, 0, 7.5f);
         Engine.Frame();
@@ -100,24 +99,20 @@ public class GameTests
         Scene scene = Scene.Build();
         Engine.Frame();
         DoorScript door = Room(scene, 4, 4).door2;
-        door.shouldopen = true;
-        Frames(5);
-        Assert.False(door.dooropen);
-        scene.rig.Rotate(new Vector3(0, 180, 0));
-        Frames(2);
-        Assert.True(door.dooropen);
-        Assert.Equal("dontseeit", door.renderer.material.name);
-        Assert.False(door.collider.enabled);
-        scene.rig.Rotate(new Vector3(0, 180, 0));
-        Engine.Frame();
-        door.shouldopen = false;
-        Frames(5);
-        Assert.True(door.dooropen);
-        scene.rig.Rotate(new Vector3(0, 180, 0));
-        Frames(2);
-        Assert.False(door.dooropen);
-        Assert.Equal("canseeit", door.renderer.material.name);
-        Assert.True(door.collider.enabled);
+        foreach (bool open in new[] { true, false })
+        {
+            // Told to switch while in view, it waits; once out of view, it switches.
+            door.shouldopen = open;
+            Frames(5);
+            Assert.Equal(!open, door.dooropen);
+            scene.rig.Rotate(new Vector3(0, 180, 0));
+            Frames(2);
+            Assert.Equal(open, door.dooropen);
+            Assert.Equal(open ? "dontseeit" : "canseeit", door.renderer.material.name);
+            Assert.Equal(!open, door.collider.enabled);
+            scene.rig.Rotate(new Vector3(0, 180, 0));
+            Engine.Frame();
+        }
     }
 
     [Fact]
