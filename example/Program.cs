@@ -32,14 +32,7 @@ public static class Program
             switch (words[0])
             {
                 case "walk":
-                    Input.axes["Vertical"] = 1;
-                    for (int i = 0; i < frames; i++)
-                    {
-                        // The first-person controller's part: about 0.1 units a frame the way the rig faces.
-                        scene.rig.position += scene.rig.forward * 0.1f;
-                        Engine.Frame();
-                    }
-                    Input.axes.Clear();
+                    scene.Walk(frames);
                     break;
                 case "wait":
                     for (int i = 0; i < frames; i++) Engine.Frame();

@@ -78,6 +78,21 @@ public class Scene
         return scene;
     }
 
+    /// <summary>
+    /// Frames holding forward, while the rig moves about 0.1 units a frame the way it faces: the
+    /// first-person controller's part, with no collisions.
+    /// </summary>
+    public void Walk(int frames)
+    {
+        Input.axes["Vertical"] = 1;
+        for (int i = 0; i < frames; i++)
+        {
+            rig.position += rig.forward * 0.1f;
+            Engine.Frame();
+        }
+        Input.axes.Clear();
+    }
+
     static Transform Child(Transform parent, string name, Vector3 localPosition)
     {
         Transform child = new GameObject(name).transform;

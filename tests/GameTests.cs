@@ -283,11 +283,7 @@ public class GameTests
         Engine.Frame();
         List<RoomScript> path = CheckPath(scene, Room(scene, 4, 4));
         scene.rig.Rotate(new Vector3(0, 180, 0));
-        for (int i = 0; i < 150; i++)
-        {
-            scene.rig.position += scene.rig.forward * 0.1f;
-            Engine.Frame();
-        }
+        scene.Walk(150);
         Assert.True(path[1].heshere);
         Assert.Equal(path, CheckPath(scene, path[0]));
         foreach (RoomScript room in scene.rooms)

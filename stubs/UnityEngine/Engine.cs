@@ -49,11 +49,11 @@ namespace UnityEngine
             foreach (MonoBehaviour b in all) Send(b, "FixedUpdate");
             foreach (MonoBehaviour b in all) Send(b, "Update");
             Transform camera = GameObject.FindGameObjectWithTag("MainCamera").transform;
-            foreach (GameObject obj in objects.ToArray())
+            foreach (GameObject obj in objects)
             {
                 if (obj.GetComponent<Renderer>() != null && Renders(camera, obj.transform.position))
                 {
-                    foreach (Component c in obj.components.ToArray())
+                    foreach (Component c in obj.components)
                     {
                         if (c is MonoBehaviour b) Send(b, "OnWillRenderObject");
                     }
